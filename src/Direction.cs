@@ -1,0 +1,10 @@
+namespace Arkanoid
+{
+    public enum Direction
+    {
+        Left,
+        Right,
+        Up,
+        Down
+    }
+}

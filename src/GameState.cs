@@ -1,0 +1,20 @@
+namespace Arkanoid
+{
+    public enum GameState
+    {
+        SplashScreen,
+        MenuScreen,
+        ResolutionMenu,
+        LoadGameMenu,
+        SaveGameMenu,
+        LevelScreen,
+        PauseMenu,
+        HighScores,
+        SubmitScoreScreen,
+        LifeLostScreen,
+        GameOverScreen,
+        YouWonScreen,
+        Game,
+        BonusLevel
+    }
+}

@@ -1,0 +1,12 @@
+namespace Arkanoid
+{
+    class Velocity
+    {
+        public int X;
+        public int Y;
+
+        public Velocity()
+	{
+	}
+    }
+}
