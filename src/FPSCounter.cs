@@ -20,7 +20,7 @@ namespace Arkanoid
 
         public override void Update(GameTime gameTime)
         {
-            totalTime += (float)gameTime.ElapsedRealTime.TotalSeconds;
+            totalTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
             frames++;
             if (totalTime >= 1)
             {

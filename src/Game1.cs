@@ -293,7 +293,17 @@ namespace Arkanoid
             base.Initialize();
         }
 
-        protected override void LoadGraphicsContent(bool loadAllContent)
+        protected override void LoadContent()
+        {
+            LoadGraphicsContent(true);
+        }
+
+        protected override void UnloadContent()
+        {
+            UnloadGraphicsContent(true);
+        }
+
+        void LoadGraphicsContent(bool loadAllContent)
         {
             if (loadAllContent)
             {
@@ -307,7 +317,7 @@ namespace Arkanoid
 
         }
 
-        protected override void UnloadGraphicsContent(bool unloadAllContent)
+        void UnloadGraphicsContent(bool unloadAllContent)
         {
             if (unloadAllContent == true)
             {
@@ -1452,7 +1462,7 @@ namespace Arkanoid
             miliseconds = gameTime.ElapsedGameTime.Milliseconds;
             graphics.GraphicsDevice.Clear(Color.Black);
 
-            sBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+            sBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
 
             switch (gameState)
             {
