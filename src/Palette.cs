@@ -253,7 +253,7 @@ namespace Arkanoid
                         this.extend = true;
                         this.extending = true;
                     }
-                    if (barels[j].barelType == BarelType.Bonus)
+                    if (barels[j].barelType == BarelType.BonusLevel)
                     {
                         this.Reset();
                         if (glue)

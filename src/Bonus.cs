@@ -1,0 +1,9 @@
+using System;
+
+namespace Arkanoid
+{
+    [Serializable]
+    public class Bonus
+    {
+    }
+}
