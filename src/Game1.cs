@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -1960,7 +1961,7 @@ namespace Arkanoid
 
             DirectoryInfo d = new DirectoryInfo(path);
 
-            foreach (FileInfo file in d.GetFiles("*.map"))
+            foreach (FileInfo file in d.GetFiles("*.map").OrderBy(f => f.Name))
             {
                 this.mapList.Add(file.FullName);
             }
