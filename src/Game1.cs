@@ -154,7 +154,7 @@ namespace Arkanoid
             this.explosion = new ParticleSample.ExplosionParticleSystem(this, 1);
             this.explosionSmoke = new ParticleSample.ExplosionSmokeParticleSystem(this, 2);
 
-            DirectoryInfo d = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)+"\\Torredor\\Bricker\\Saves");
+            DirectoryInfo d = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)+"/Torredor/Bricker/Saves");
 
             if (!d.Exists)
             {
@@ -203,11 +203,11 @@ namespace Arkanoid
         {
             sBatch = new SpriteBatch(graphics.GraphicsDevice);
 
-            if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)+"\\Torredor\\Bricker\\settings.set"))
+            if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)+"/Torredor/Bricker/settings.set"))
             {
                 try
                 {
-                    FileStream fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Torredor\\Bricker\\settings.set", FileMode.Open);
+                    FileStream fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/settings.set", FileMode.Open);
                     BinaryReader br = new BinaryReader(fs);
 
                     fullScreen = br.ReadBoolean();
@@ -254,7 +254,7 @@ namespace Arkanoid
 
                 try
                 {
-                    FileStream fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Torredor\\Bricker\\settings.set", FileMode.Create);
+                    FileStream fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/settings.set", FileMode.Create);
                     BinaryWriter bw = new BinaryWriter(fs);
 
                     bw.Write(fullScreen);
@@ -753,7 +753,7 @@ namespace Arkanoid
 
                     if (state.IsKeyDown(Keys.Enter) && !oldState.IsKeyDown(Keys.Enter) && gameSlots[selectedLoadGameMenuItem] != ((selectedLoadGameMenuItem + 1) + ": ............."))
                     {
-                        FileStream fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Torredor\\Bricker\\Saves\\" + selectedLoadGameMenuItem + ".sav", FileMode.Open);
+                        FileStream fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/Saves/" + selectedLoadGameMenuItem + ".sav", FileMode.Open);
                         BinaryReader br = new BinaryReader(fs);
 
                         currentLevel = br.ReadInt32();
@@ -795,7 +795,7 @@ namespace Arkanoid
 
                     if (state.IsKeyDown(Keys.Enter) && !oldState.IsKeyDown(Keys.Enter) && canSave == true)
                     {
-                        FileStream fs = new FileStream(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "\\Torredor\\Bricker\\Saves\\" + selectedSaveGameMenuItem + ".sav", FileMode.Create);
+                        FileStream fs = new FileStream(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/Saves/" + selectedSaveGameMenuItem + ".sav", FileMode.Create);
                         BinaryWriter bw = new BinaryWriter(fs);
 
                         bw.Write(currentLevel);
@@ -969,7 +969,7 @@ namespace Arkanoid
 
                             try
                             {
-                                FileStream fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Torredor\\Bricker\\settings.set", FileMode.Create);
+                                FileStream fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/settings.set", FileMode.Create);
                                 BinaryWriter bw = new BinaryWriter(fs);
 
                                 bw.Write(fullScreen);
@@ -1318,7 +1318,7 @@ namespace Arkanoid
             }
             string[] texts = new string[10];
 
-            FileStream fs = System.IO.File.Open(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Torredor\\Bricker\\highscores.dat", FileMode.Open);
+            FileStream fs = System.IO.File.Open(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/highscores.dat", FileMode.Open);
             BinaryReader br = new BinaryReader(fs);
 
             string tmp = "";
@@ -1346,7 +1346,7 @@ namespace Arkanoid
             br.Close();
             fs.Close();
 
-            fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Torredor\\Bricker\\highscores.dat", FileMode.Create);
+            fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/highscores.dat", FileMode.Create);
             BinaryWriter bw = new BinaryWriter(fs);
 
             for (int i = 0; i < 10; i++)
@@ -1373,9 +1373,9 @@ namespace Arkanoid
 
         private void FillHighScores()
         {
-            if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Torredor\\Bricker\\highscores.dat"))
+            if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/highscores.dat"))
             {
-                FileStream fs1 = System.IO.File.Open(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Torredor\\Bricker\\highscores.dat", FileMode.Open);
+                FileStream fs1 = System.IO.File.Open(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/highscores.dat", FileMode.Open);
                 BinaryReader br = new BinaryReader(fs1);
 
                 for (int i = 0; i < 10; i++)
@@ -1389,7 +1389,7 @@ namespace Arkanoid
             }
             else
             {
-                FileStream fs = File.Create(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Torredor\\Bricker\\highscores.dat");
+                FileStream fs = File.Create(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/highscores.dat");
 
                 BinaryWriter bw = new BinaryWriter(fs);
 
@@ -2088,7 +2088,7 @@ namespace Arkanoid
 
         private void LoadGraphics()
         {
-            DirectoryInfo d = new DirectoryInfo(".\\Images");
+            DirectoryInfo d = new DirectoryInfo("./Images");
 
             foreach (DirectoryInfo dir in d.GetDirectories())
             {
@@ -2102,7 +2102,7 @@ namespace Arkanoid
 
         private void FillGameSlots()
         {
-            DirectoryInfo d = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Torredor\\Bricker\\Saves");
+            DirectoryInfo d = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/Saves");
             foreach (FileInfo f in d.GetFiles())
             {
                 for (int i = 0; i < 10; i++)
