@@ -196,6 +196,7 @@ namespace Arkanoid
             Components.Add(bloom);
             Components.Add(smoke);
             Components.Add(explosionSmoke);
+            Components.Add(new FPSCounter(this));
 
         }
 
@@ -533,7 +534,7 @@ namespace Arkanoid
 
                                     if (ll)
                                     {
-                                        gameState = GameState.LevelScreen;
+                                        gameState = GameState.BonusLevel;
                                     }
                                     else
                                     {
@@ -2134,7 +2135,7 @@ namespace Arkanoid
                     this.gameState = GameState.LevelScreen;
                 }
 
-                Stream openFileStream = System.IO.File.Open(this.mapList[currentLevel], FileMode.Open);
+                Stream openFileStream = System.IO.File.Open(currentLevel == 666 ? "./Maps/Bonus/bonus.map" : this.mapList[currentLevel], FileMode.Open);
 
                 BinaryFormatter deserializer = new BinaryFormatter();
 
