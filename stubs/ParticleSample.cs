@@ -25,14 +25,19 @@ namespace ParticleSample
         SpriteBatch spriteBatch;
         Texture2D dot;
 
-        protected int count = 8;
-        protected float minSpeed, maxSpeed, life;
-        protected Color color;
+        readonly int count;
+        readonly float minSpeed, maxSpeed, life;
+        readonly Color color;
 
-        protected ParticleSystem(Game game, int howManyEffects) : base(game)
+        /// <summary>Each effect is count particles at minSpeed to maxSpeed px/s that live up to life seconds.</summary>
+        protected ParticleSystem(Game game, int howManyEffects, int count, float minSpeed, float maxSpeed, float life, Color color) : base(game)
         {
             maxEffects = howManyEffects;
-            DrawOrder = 100;
+            this.count = count;
+            this.minSpeed = minSpeed;
+            this.maxSpeed = maxSpeed;
+            this.life = life;
+            this.color = color;
         }
 
         protected override void LoadContent()
@@ -91,35 +96,16 @@ namespace ParticleSample
 
     public class ExplosionParticleSystem : ParticleSystem
     {
-        public ExplosionParticleSystem(Game game, int howManyEffects) : base(game, howManyEffects)
-        {
-            count = 16;
-            minSpeed = 120;
-            maxSpeed = 260;
-            life = 0.6f;
-            color = Color.Orange;
-        }
+        public ExplosionParticleSystem(Game game, int howManyEffects) : base(game, howManyEffects, 16, 120, 260, 0.6f, Color.Orange) { }
     }
 
     public class SmokePlumeParticleSystem : ParticleSystem
     {
-        public SmokePlumeParticleSystem(Game game, int howManyEffects) : base(game, howManyEffects)
-        {
-            minSpeed = 10;
-            maxSpeed = 40;
-            life = 1f;
-            color = Color.Gray;
-        }
+        public SmokePlumeParticleSystem(Game game, int howManyEffects) : base(game, howManyEffects, 8, 10, 40, 1f, Color.Gray) { }
     }
 
     public class ExplosionSmokeParticleSystem : ParticleSystem
     {
-        public ExplosionSmokeParticleSystem(Game game, int howManyEffects) : base(game, howManyEffects)
-        {
-            minSpeed = 20;
-            maxSpeed = 60;
-            life = 1f;
-            color = Color.DarkGray;
-        }
+        public ExplosionSmokeParticleSystem(Game game, int howManyEffects) : base(game, howManyEffects, 8, 20, 60, 1f, Color.DarkGray) { }
     }
 }

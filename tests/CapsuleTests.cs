@@ -173,11 +173,7 @@ namespace Tests
             d.Press(Keys.Enter);
             Assert.Equal(GameState.Game, d.State);
             Assert.Equal(d.Places("Maps/Bonus/bonus.map"), d.Places());
-            foreach (Brick b in d.Bricks.ToList())
-            {
-                b.hit = true;
-                d.Frames(1);
-            }
+            d.ClearLevel();
             Assert.Equal(GameState.LevelScreen, d.State);
             Assert.Equal(1, d.Get<int>("currentLevel"));
             Assert.Equal(d.Places("Maps/level02.map"), d.Places());

@@ -82,6 +82,16 @@ namespace Tests
         public IEnumerable<(int, int)> Places(string file) => ReadMap(file).bricks.Select(i => (i.x + Offset.X, i.y - 10 + Offset.Y));
         public IEnumerable<(int, int)> Places() => Bricks.Select(b => ((int)b.X, (int)b.Y));
 
+        /// <summary>Breaks every breakable brick, one a frame.</summary>
+        public void ClearLevel()
+        {
+            foreach (Brick b in Bricks.Where(b => !b.hardOne).ToList())
+            {
+                b.hit = true;
+                Frames(1);
+            }
+        }
+
         public Texture2D Image(string key) => Get<Dictionary<string, Texture2D>>("images")[key];
         public SoundBank Sounds => Get<SoundBank>("soundBank");
         public Offset Offset => Get<Offset>("offset");

@@ -151,28 +151,19 @@ namespace Tests
             Assert.Equal(4, d.Get<int>("lives"));
         }
 
-        static void Clear(Driver d)
-        {
-            foreach (Brick b in d.Bricks.Where(b => !b.hardOne).ToList())
-            {
-                b.hit = true;
-                d.Frames(1);
-            }
-        }
-
         [Fact]
         public void ClearingALevelLoadsTheNextAndTheLastOneWinsTheGame()
         {
             using var d = new Driver();
             d.Menu("New game");
-            Clear(d);
+            d.ClearLevel();
             Assert.Equal(GameState.LevelScreen, d.State);
             Assert.Equal(1, d.Get<int>("currentLevel"));
             Assert.Equal(d.Places("Maps/level02.map"), d.Places());
             d.Press(Keys.Enter);
-            Clear(d);
+            d.ClearLevel();
             d.Press(Keys.Enter);
-            Clear(d);
+            d.ClearLevel();
             Assert.Equal(GameState.YouWonScreen, d.State);
         }
 
