@@ -30,6 +30,8 @@ namespace Tests
             Data = data ?? Directory.CreateTempSubdirectory().FullName;
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Data);
             Game = new Game1();
+            // One frame is one update, however late it comes on a busy machine.
+            Game.MaxElapsedTime = Game.TargetElapsedTime;
             Frames(1);
         }
 
