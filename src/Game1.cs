@@ -758,6 +758,7 @@ namespace Arkanoid
                         BinaryReader br = new BinaryReader(fs);
 
                         currentLevel = br.ReadInt32();
+                        playinBonusLevel = false;
                         score = br.ReadInt64();
                         lives = br.ReadInt32();
 
@@ -1410,6 +1411,7 @@ namespace Arkanoid
         {
             gameState = GameState.MenuScreen;
             currentLevel = -1;
+            playinBonusLevel = false;
             score = 0;
             lives = 3;
             levelScore = 0;

@@ -160,11 +160,9 @@ namespace Tests
             Assert.Equal("Subtle", d.Get<BloomPostprocess.BloomComponent>("bloom").Settings.Name);
         }
 
-        [Fact]
-        public void ThroughTheOpenedWallTheBonusMapIsPlayedThenTheNextLevel()
+        /// <summary>Catches the bonus capsule, drives the paddle through the opened wall and plays the bonus map.</summary>
+        static void EnterBonusMap(Driver d)
         {
-            using var d = new Driver();
-            d.Menu("New game");
             Catch(d, BarelType.BonusLevel, "bonus-level");
             d.Hold(Keys.Right);
             d.Frames(150);
@@ -173,10 +171,57 @@ namespace Tests
             d.Press(Keys.Enter);
             Assert.Equal(GameState.Game, d.State);
             Assert.Equal(d.Places("Maps/Bonus/bonus.map"), d.Places());
+        }
+
+        /// <summary>Clears the level played and checks that the second map comes next.</summary>
+        static void ClearToLevelTwo(Driver d)
+        {
             d.ClearLevel();
             Assert.Equal(GameState.LevelScreen, d.State);
             Assert.Equal(1, d.Get<int>("currentLevel"));
             Assert.Equal(d.Places("Maps/level02.map"), d.Places());
+        }
+
+        [Fact]
+        public void ThroughTheOpenedWallTheBonusMapIsPlayedThenTheNextLevel()
+        {
+            using var d = new Driver();
+            d.Menu("New game");
+            EnterBonusMap(d);
+            d.Press(Keys.Space);
+            d.Balls[0].Y = 700 + d.Offset.Y;
+            d.Frames(1);
+            Assert.Equal(GameState.LifeLostScreen, d.State);
+            d.Press(Keys.Enter);
+            ClearToLevelTwo(d);
+        }
+
+        [Fact]
+        public void AGameEndedOrLoadedOnTheBonusMapGoesOnFromItsOwnLevel()
+        {
+            using var d = new Driver();
+            d.Menu("New game");
+            d.Press(Keys.Escape);
+            d.Menu("Save game");
+            d.Press(Keys.Enter);
+            d.Press(Keys.Escape);
+            d.Menu("Resume");
+            EnterBonusMap(d);
+            d.Press(Keys.Escape);
+            d.Menu("Load game");
+            d.Press(Keys.Enter);
+            d.Press(Keys.Enter);
+            ClearToLevelTwo(d);
+
+            d.Press(Keys.Enter);
+            d.Press(Keys.Escape);
+            d.Menu("End game");
+            d.Menu("New game");
+            EnterBonusMap(d);
+            d.Press(Keys.Escape);
+            d.Menu("End game");
+            d.Menu("New game");
+            ClearToLevelTwo(d);
         }
     }
 }
