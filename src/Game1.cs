@@ -1412,6 +1412,7 @@ namespace Arkanoid
             gameState = GameState.MenuScreen;
             currentLevel = -1;
             playinBonusLevel = false;
+            bonus = false;
             score = 0;
             lives = 3;
             levelScore = 0;

@@ -197,7 +197,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AGameEndedOrLoadedOnTheBonusMapGoesOnFromItsOwnLevel()
+        public void AnEndedOrLoadedGameLeavesNoBonusToTheNext()
         {
             using var d = new Driver();
             d.Menu("New game");
@@ -214,9 +214,11 @@ namespace Tests
             ClearToLevelTwo(d);
 
             d.Press(Keys.Enter);
+            Catch(d, BarelType.BonusLevel, "bonus-level");
             d.Press(Keys.Escape);
             d.Menu("End game");
             d.Menu("New game");
+            Assert.Equal(626 + d.Offset.X, d.Paddle.rightBound);
             EnterBonusMap(d);
             d.Press(Keys.Escape);
             d.Menu("End game");
