@@ -173,15 +173,6 @@ namespace Tests
             Assert.Equal(d.Places("Maps/Bonus/bonus.map"), d.Places());
         }
 
-        /// <summary>Clears the level played and checks that the second map comes next.</summary>
-        static void ClearToLevelTwo(Driver d)
-        {
-            d.ClearLevel();
-            Assert.Equal(GameState.LevelScreen, d.State);
-            Assert.Equal(1, d.Get<int>("currentLevel"));
-            Assert.Equal(d.Places("Maps/level02.map"), d.Places());
-        }
-
         [Fact]
         public void ThroughTheOpenedWallTheBonusMapIsPlayedThenTheNextLevel()
         {
@@ -193,7 +184,7 @@ namespace Tests
             d.Frames(1);
             Assert.Equal(GameState.LifeLostScreen, d.State);
             d.Press(Keys.Enter);
-            ClearToLevelTwo(d);
+            d.ClearToLevelTwo();
         }
 
         [Fact]
@@ -211,7 +202,7 @@ namespace Tests
             d.Menu("Load game");
             d.Press(Keys.Enter);
             d.Press(Keys.Enter);
-            ClearToLevelTwo(d);
+            d.ClearToLevelTwo();
 
             d.Press(Keys.Enter);
             Catch(d, BarelType.BonusLevel, "bonus-level");
@@ -223,7 +214,7 @@ namespace Tests
             d.Press(Keys.Escape);
             d.Menu("End game");
             d.Menu("New game");
-            ClearToLevelTwo(d);
+            d.ClearToLevelTwo();
         }
     }
 }

@@ -94,6 +94,15 @@ namespace Tests
             }
         }
 
+        /// <summary>Clears the level played and checks that the second map comes next.</summary>
+        public void ClearToLevelTwo()
+        {
+            ClearLevel();
+            Assert.Equal(GameState.LevelScreen, State);
+            Assert.Equal(1, Get<int>("currentLevel"));
+            Assert.Equal(Places("Maps/level02.map"), Places());
+        }
+
         public Texture2D Image(string key) => Get<Dictionary<string, Texture2D>>("images")[key];
         public SoundBank Sounds => Get<SoundBank>("soundBank");
         public Offset Offset => Get<Offset>("offset");

@@ -156,10 +156,7 @@ namespace Tests
         {
             using var d = new Driver();
             d.Menu("New game");
-            d.ClearLevel();
-            Assert.Equal(GameState.LevelScreen, d.State);
-            Assert.Equal(1, d.Get<int>("currentLevel"));
-            Assert.Equal(d.Places("Maps/level02.map"), d.Places());
+            d.ClearToLevelTwo();
             d.Press(Keys.Enter);
             d.ClearLevel();
             d.Press(Keys.Enter);
