@@ -125,6 +125,7 @@ namespace Arkanoid
             if (przyklejony)
             {
                 X = paletka.X + gluedPosition;
+                lastHitTime = 0;
             }
 
             if (X <= leftBound)

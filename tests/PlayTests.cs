@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Arkanoid;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -52,6 +53,11 @@ namespace Tests
             d.Press(Keys.Escape);
             d.Menu("End game");
             d.Menu("New game");
+            // However long it has gone without a hit, a stuck ball stays on the paddle.
+            y = d.Balls[0].Y;
+            typeof(Ball).GetField("lastHitTime", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(d.Balls[0], 10.5);
+            d.Frames(3);
+            Assert.Equal(y, d.Balls[0].Y);
             d.Set("lastReleaseTime", 4.99);
             d.Frames(2);
             Assert.False(d.Balls[0].przyklejony);
