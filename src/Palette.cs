@@ -130,8 +130,8 @@ namespace Arkanoid
 
         /// <summary>
         /// Absolute positioning: a position whose whole width lies strictly inside the bounds is
-        /// taken as is. A position past the left bound snaps to it, and one past the right bound
-        /// snaps so the right edge sits on that bound.
+        /// taken as is. A position at or past the left bound snaps to it, and one whose right edge
+        /// would reach the right bound snaps so the right edge sits on that bound.
         /// </summary>
         public void Move(Int32 x)
         {
@@ -140,9 +140,9 @@ namespace Arkanoid
                 this.X = x;
                 this.xBackup = x;
             }
-            if (x < this.leftBound)
+            if (x <= this.leftBound)
                 this.X = (float)this.leftBound;
-            if (x > this.rightBound)
+            if (x + this.width >= this.rightBound)
                 this.X = (float)(this.rightBound - this.width);
         }
 

@@ -20,6 +20,8 @@ namespace Tests
             Assert.Equal(300, paddle.X);
             paddle.Move(0);
             Assert.Equal(paddle.leftBound, paddle.X);
+            paddle.Move(paddle.rightBound - 10);
+            Assert.Equal(paddle.rightBound - paddle.Width, paddle.X);
             paddle.Move(2000);
             Assert.Equal(paddle.rightBound - paddle.Width, paddle.X);
             paddle.rightBound = 700;
