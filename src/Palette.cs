@@ -180,12 +180,16 @@ namespace Arkanoid
                         foreach (Ball ball in balls)
                         {
                             // Glued balls keep their speed; every other ball stores its current
-                            // velocity in lastVelocity and is then forced to 70 on both axes.
+                            // velocity in lastVelocity, unless it is slowed already, and is then
+                            // forced to 70 on both axes.
                             if (!ball.przyklejony)
                             {
+                                if (!ball.slow)
+                                {
+                                    ball.lastVelocity.X = ball.velocity.X;
+                                    ball.lastVelocity.Y = ball.velocity.Y;
+                                }
                                 ball.slow = true;
-                                ball.lastVelocity.X = ball.velocity.X;
-                                ball.lastVelocity.Y = ball.velocity.Y;
                                 ball.velocity.X = 70;
                                 ball.velocity.Y = 70;
                             }
@@ -255,7 +259,6 @@ namespace Arkanoid
                     }
                     if (barels[j].barelType == BarelType.BonusLevel)
                     {
-                        this.Reset();
                         if (glue)
                             foreach (Ball ball in balls)
                             {
@@ -264,6 +267,7 @@ namespace Arkanoid
                                 if (ball.slow == true)
                                     ball.Reset();
                             }
+                        this.Reset();
                         bonus = true;
                     }
                     // These steps apply to every capsule type: the caller is signalled, points are
