@@ -370,11 +370,11 @@ namespace Arkanoid
                                 Barel it;
                                 if (t == 0)
                                 {
-                                    it = new Barel(offset.X + rand.Next(250), 10 + offset.Y, images["Barels\\tripleball"], BarelType.TripleBall, offset, soundBank);
+                                    it = new Barel(rand.Next(250), 10, images["Barels\\tripleball"], BarelType.TripleBall, offset, soundBank);
                                 }
                                 else
                                 {
-                                    it = new Barel(offset.X + rand.Next(250), 10 + offset.Y, images["Barels\\laser"], BarelType.Laser, offset, soundBank);
+                                    it = new Barel(rand.Next(250), 10, images["Barels\\laser"], BarelType.Laser, offset, soundBank);
                                 }
 
                                 barels.Add(it);
