@@ -999,6 +999,8 @@ namespace Arkanoid
                         gameState = lastGameState;
                         tmpBloom = bloomOn;
                         tmpSnd = soundOn;
+                        fullScreen = graphics.IsFullScreen;
+                        SetCurrentResolutionForMenu();
                     }
                     
                     break;
