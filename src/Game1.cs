@@ -1071,48 +1071,48 @@ namespace Arkanoid
                         {
                             playerName[currentLetter] = key.ToString();
                         }
-                        if (state.IsKeyDown(Keys.Right) && !oldState.IsKeyDown(Keys.Right) && playerName[currentLetter] != "-")
+                    }
+                    if (state.IsKeyDown(Keys.Right) && !oldState.IsKeyDown(Keys.Right) && playerName[currentLetter] != "-")
+                    {
+                        if (currentLetter < 7)
                         {
-                            if (currentLetter < 7)
-                            {
-                                currentLetter++;
-                            }
-                            else
-                            {
-                                currentLetter = 0;
-                            }
+                            currentLetter++;
                         }
-                        if (state.IsKeyDown(Keys.Left) && !oldState.IsKeyDown(Keys.Left))
+                        else
                         {
-                            if (currentLetter > 0)
+                            currentLetter = 0;
+                        }
+                    }
+                    if (state.IsKeyDown(Keys.Left) && !oldState.IsKeyDown(Keys.Left))
+                    {
+                        if (currentLetter > 0)
+                        {
+                            if (playerName[currentLetter - 1] != "-")
                             {
-                                if (playerName[currentLetter - 1] != "-")
-                                {
-                                    currentLetter--;
-                                }
-                            }
-                            else
-                            {
-                                if (playerName[(currentLetter + 1)] != "-")
-                                {
-                                    currentLetter = 7;
-                                }
+                                currentLetter--;
                             }
                         }
-                        if (state.IsKeyDown(Keys.Escape) && !oldState.IsKeyDown(Keys.Escape))
+                        else
                         {
-                            playerName[currentLetter] = "-";
+                            if (playerName[(currentLetter + 1)] != "-")
+                            {
+                                currentLetter = 7;
+                            }
                         }
-                        if (state.IsKeyDown(Keys.Enter) && !oldState.IsKeyDown(Keys.Enter))
-                        {
-                            SaveScore(playerName, score);
-                            ResetGameSettings();
-                            gameState = GameState.MenuScreen;
-                        }
-                        if (state.IsKeyDown(Keys.Space) && !oldState.IsKeyDown(Keys.Space))
-                        {
-                            playerName[currentLetter] = " ";
-                        }
+                    }
+                    if (state.IsKeyDown(Keys.Escape) && !oldState.IsKeyDown(Keys.Escape))
+                    {
+                        playerName[currentLetter] = "-";
+                    }
+                    if (state.IsKeyDown(Keys.Enter) && !oldState.IsKeyDown(Keys.Enter))
+                    {
+                        SaveScore(playerName, score);
+                        ResetGameSettings();
+                        gameState = GameState.MenuScreen;
+                    }
+                    if (state.IsKeyDown(Keys.Space) && !oldState.IsKeyDown(Keys.Space))
+                    {
+                        playerName[currentLetter] = " ";
                     }
                     break;
 
