@@ -208,7 +208,7 @@ namespace Arkanoid
             {
                 try
                 {
-                    FileStream fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/settings.set", FileMode.Open);
+                    using FileStream fs = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/settings.set", FileMode.Open);
                     BinaryReader br = new BinaryReader(fs);
 
                     fullScreen = br.ReadBoolean();
@@ -1967,6 +1967,7 @@ namespace Arkanoid
 
             DirectoryInfo d = new DirectoryInfo(path);
 
+            this.mapList.Clear();
             foreach (FileInfo file in d.GetFiles("*.map").OrderBy(f => f.Name))
             {
                 this.mapList.Add(file.FullName);
