@@ -524,7 +524,7 @@ namespace Arkanoid
                             }
 
                             // big position 
-                            else if ((((paletka.X + paletka.Width) - this.X) < (int)part && ((paletka.X + paletka.Width) - this.X) > 6)
+                            else if ((((paletka.X + paletka.Width) - this.X) < part && ((paletka.X + paletka.Width) - this.X) > 6)
                                 || ((paletka.X + paletka.Width) - this.X) > paletka.Width - part
                                 && ((paletka.X + paletka.Width) - this.X) < paletka.Width - 6)
                             {
@@ -1122,7 +1122,7 @@ namespace Arkanoid
                     byte result = CheckSpanishCollisions(ballSphere, bricks[i], bricks);
 
                     //BREAK - we do not want to detect collisions for brick we can't even see!
-                    if (result == (byte)1) // 1 == hit brick
+                    if (result == 1) // 1 == hit brick
                     {
                         break;
                     }

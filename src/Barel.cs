@@ -47,7 +47,7 @@ namespace Arkanoid
         public override void Draw(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch)
         {
             // Each frame occupies a 25 px row, but only its top 23 px are drawn.
-            spriteBatch.Draw(frames, new Vector2((float)x, (float)y), new Rectangle?(new Rectangle(0, height*ActualFrame, width, height-2)), Color.White);
+            spriteBatch.Draw(frames, new Vector2(x, y), new Rectangle(0, height*ActualFrame, width, height-2), Color.White);
         }
 
 

@@ -243,12 +243,12 @@ namespace Arkanoid
             // Walk frames are 60 px rows of the sheet. Explosion frames are 100 by 100 rows, 40 px
             // larger than the monster, and are drawn from the same top-left corner.
             if(!hit)
-                spriteBatch.Draw(frames, new Vector2((float)X, (float)Y), new Rectangle?(new Rectangle(0, 60 * ActualFrame, width, height)), Color.White);
+                spriteBatch.Draw(frames, new Vector2(X, Y), new Rectangle(0, 60 * ActualFrame, width, height), Color.White);
             else
                 if (ActualFrame < 20)
-                    spriteBatch.Draw(explosionFrames, new Vector2((float)X, (float)Y), new Rectangle?(new Rectangle(0, 100 * ActualFrame, width+40, height+40)), Color.White);
+                    spriteBatch.Draw(explosionFrames, new Vector2(X, Y), new Rectangle(0, 100 * ActualFrame, width+40, height+40), Color.White);
                 else
-                    spriteBatch.Draw(explosionFrames2, new Vector2((float)X, (float)Y), new Rectangle?(new Rectangle(0, 100 * actualFrame2, width + 40, height + 40)), Color.White);
+                    spriteBatch.Draw(explosionFrames2, new Vector2(X, Y), new Rectangle(0, 100 * actualFrame2, width + 40, height + 40), Color.White);
         }
     }
 }

@@ -93,7 +93,7 @@ namespace Arkanoid
             // Modes are checked in the order laser, extend, normal; Reset keeps only one flag set
             // when a capsule is caught.
             if (this.laser)
-                spriteBatch.Draw(this.Laser, new Vector2(this.x, this.y), new Rectangle?(new Rectangle(0, 0, 113, 39)), Color.White);
+                spriteBatch.Draw(this.Laser, new Vector2(this.x, this.y), new Rectangle(0, 0, 113, 39), Color.White);
             else if (this.extend)
             {
                 if (this.extending)
@@ -102,11 +102,11 @@ namespace Arkanoid
                     // middle and right parts shifted right by ActualFrame, so the sprite widens in
                     // step with width.
                     spriteBatch.Draw(this.extendent[0], new Vector2(this.X, this.Y), Color.White);
-                    spriteBatch.Draw(this.extendent[1], new Vector2(this.X + 15f + (float)this.ActualFrame, this.Y + 1f), Color.White);
-                    spriteBatch.Draw(this.extendent[2], new Vector2(this.X + 40f + (float)this.ActualFrame, this.Y), Color.White);
+                    spriteBatch.Draw(this.extendent[1], new Vector2(this.X + 15f + this.ActualFrame, this.Y + 1f), Color.White);
+                    spriteBatch.Draw(this.extendent[2], new Vector2(this.X + 40f + this.ActualFrame, this.Y), Color.White);
                 }
                 else
-                    spriteBatch.Draw(this.extendent[3], new Vector2((float)this.x, (float)this.y), new Rectangle?(new Rectangle(0, 0, 142, 32)), Color.White);
+                    spriteBatch.Draw(this.extendent[3], new Vector2(this.x, this.y), new Rectangle(0, 0, 142, 32), Color.White);
             }
             else
 	            spriteBatch.Draw(frames, new Vector2(x, y), Color.White);
@@ -141,9 +141,9 @@ namespace Arkanoid
                 this.xBackup = x;
             }
             if (x <= this.leftBound)
-                this.X = (float)this.leftBound;
+                this.X = this.leftBound;
             if (x + this.width >= this.rightBound)
-                this.X = (float)(this.rightBound - this.width);
+                this.X = this.rightBound - this.width;
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace Arkanoid
             {
                 // The capsule box uses a fixed height of 25, matching the Barel size; Gone
                 // capsules are skipped so that each is collected once.
-                Rectangle rectangle = new Rectangle(Convert.ToInt32(barels[j].X), Convert.ToInt32(barels[j].Y), Convert.ToInt32(barels[j].Width), 25);
+                Rectangle rectangle = new Rectangle(Convert.ToInt32(barels[j].X), Convert.ToInt32(barels[j].Y), barels[j].Width, 25);
                 Rectangle _2 = new Rectangle(Convert.ToInt32(this.X), Convert.ToInt32(this.Y), this.width, this.height);
                 if (rectangle.Intersects(_2) && !barels[j].Gone)
                 {
@@ -273,20 +273,20 @@ namespace Arkanoid
                     // These steps apply to every capsule type: the caller is signalled, points are
                     // added and the capsule is marked Gone.
                     barelBloom = true;
-                    score += 100L;
+                    score += 100;
                     barels[j].Gone = true;
                 }
             }
             for (int i = 0; i < monsters.Count; i++)
             {
-                Rectangle recta = new Rectangle(Convert.ToInt32(monsters[i].X), Convert.ToInt32(monsters[i].Y), Convert.ToInt32(monsters[i].Width), Convert.ToInt32(monsters[i].Height));
-                Rectangle _p = new Rectangle(Convert.ToInt32(this.X), Convert.ToInt32(this.Y), (Int32)this.width, (Int32)this.height);
+                Rectangle recta = new Rectangle(Convert.ToInt32(monsters[i].X), Convert.ToInt32(monsters[i].Y), monsters[i].Width, monsters[i].Height);
+                Rectangle _p = new Rectangle(Convert.ToInt32(this.X), Convert.ToInt32(this.Y), this.width, this.height);
                 // hit is set once, so a monster scores only on its first contact; Monster.Upadate
                 // then plays its explosion.
                 if (!monsters[i].hit && recta.Intersects(_p))
                 {
                     monsters[i].hit = true;
-                    score += 200L;
+                    score += 200;
                     bloom = true;
                 }
             }
