@@ -1067,7 +1067,7 @@ namespace Arkanoid
 
                     foreach (Keys key in keys)
                     {
-                        if (state.IsKeyDown(key) && !oldState.IsKeyDown(key) && (int)key >= 65 && (int)key <= 90)
+                        if (state.IsKeyDown(key) && !oldState.IsKeyDown(key) && key >= Keys.A && key <= Keys.Z)
                         {
                             playerName[currentLetter] = key.ToString();
                         }

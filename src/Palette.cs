@@ -168,9 +168,8 @@ namespace Arkanoid
         {
             for (int j = 0; j < barels.Count; j++)
             {
-                // The capsule box uses a fixed height of 25, matching the Barel size; Gone
-                // capsules are skipped so that each is collected once.
-                Rectangle rectangle = new Rectangle(Convert.ToInt32(barels[j].X), Convert.ToInt32(barels[j].Y), barels[j].Width, 25);
+                // Gone capsules are skipped so that each is collected once.
+                Rectangle rectangle = new Rectangle(Convert.ToInt32(barels[j].X), Convert.ToInt32(barels[j].Y), barels[j].Width, barels[j].Height);
                 Rectangle _2 = new Rectangle(Convert.ToInt32(this.X), Convert.ToInt32(this.Y), this.width, this.height);
                 if (rectangle.Intersects(_2) && !barels[j].Gone)
                 {
