@@ -646,12 +646,12 @@ namespace Arkanoid
 
             for (int i = 0; i < monsters.Count; i++)
             {
-                Rectangle monster = new Rectangle(Convert.ToInt32(monsters[i].X), Convert.ToInt32(monsters[i].Y), monsters[i].Width, monsters[i].Height);
-                Rectangle __ball = new Rectangle(Convert.ToInt32(X), Convert.ToInt32(Y), Width, Height);
+                Rectangle monsterBox = new Rectangle(Convert.ToInt32(monsters[i].X), Convert.ToInt32(monsters[i].Y), monsters[i].Width, monsters[i].Height);
+                Rectangle ballBox = new Rectangle(Convert.ToInt32(X), Convert.ToInt32(Y), Width, Height);
                 float deep = 15;
                 if (!monsters[i].hit)
                 {
-                    if (monster.Intersects(__ball))
+                    if (monsterBox.Intersects(ballBox))
                     {
                         soundBank.PlayCue("bounce");
                         speed += 1;

@@ -136,7 +136,7 @@ namespace Arkanoid
 
         double lastReleaseTime = 0;
         int miliseconds = 0;
-        int xxx = 0;
+        int titleMaskShift = 0;
         float lastHitTime = 0;
 
         #region Constructor, Init & Load
@@ -182,13 +182,13 @@ namespace Arkanoid
 
             FillHighScores();
 
-            DisplayModeCollection d1 = GraphicsAdapter.DefaultAdapter.SupportedDisplayModes;
+            DisplayModeCollection displayModes = GraphicsAdapter.DefaultAdapter.SupportedDisplayModes;
 
-            foreach(DisplayMode d2 in d1)
+            foreach(DisplayMode mode in displayModes)
             {
-                if(!resolution.Contains(new Resolution(d2.Height,d2.Width)) && d2.Height >= 768)
+                if(!resolution.Contains(new Resolution(mode.Height,mode.Width)) && mode.Height >= 768)
                 {
-                    resolution.Add(new Resolution(d2.Height,d2.Width));
+                    resolution.Add(new Resolution(mode.Height,mode.Width));
                 }
             }
 
@@ -407,9 +407,9 @@ namespace Arkanoid
                             ResetBloom();
                             ClearMonstersLasersBarelsAndResetRealeseTime();
 
-                            bool ll = LoadNextLevel(currentLevel);
+                            bool levelLoaded = LoadNextLevel(currentLevel);
 
-                            if (ll)
+                            if (levelLoaded)
                             {
                                 gameState = GameState.LevelScreen;
                                 soundBank.PlayCue("SND09");
@@ -526,13 +526,13 @@ namespace Arkanoid
                                     ResetBloom();
                                     ClearMonstersLasersBarelsAndResetRealeseTime();
 
-                                    bool ll = LoadNextLevel(currentLevel);
+                                    bool levelLoaded = LoadNextLevel(currentLevel);
 
                                     paletka.rightBound = 626+offset.X;
                                     bonus = false;
                                     counter = 0;
 
-                                    if (ll)
+                                    if (levelLoaded)
                                     {
                                         gameState = GameState.BonusLevel;
                                     }
@@ -1306,8 +1306,8 @@ namespace Arkanoid
             List<long> scores = new List<long>();
             for (int i = 0; i < 10; i++)
             {
-                string[] b = highScores[i].Split(' ');
-                scores.Add(Convert.ToInt64(b[0]));
+                string[] score_name = highScores[i].Split(' ');
+                scores.Add(Convert.ToInt64(score_name[0]));
             }
             scores.Add(score);
             scores.Sort();
@@ -1325,12 +1325,12 @@ namespace Arkanoid
             FileStream fs = System.IO.File.Open(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/highscores.dat", FileMode.Open);
             BinaryReader br = new BinaryReader(fs);
 
-            string tmp = "";
+            string name = "";
 
             foreach (string it in playerName)
             {
                 if (it != "-")
-                    tmp += it;
+                    name += it;
             }
 
             for (int i = 0; i < 10; i++)
@@ -1342,7 +1342,7 @@ namespace Arkanoid
                     {
                         highScores[j] = highScores[j - 1];
                     }
-                    highScores[i] = score + " " + tmp;
+                    highScores[i] = score + " " + name;
                 }
             }
             texts = highScores;
@@ -1683,8 +1683,8 @@ namespace Arkanoid
 
         private void DrawScoreAndLives(SpriteBatch sBatch)
         {
-            long qwe = score + levelScore;
-            sBatch.DrawString(_font, "Score: " + qwe.ToString() + " Lives: " + lives.ToString() + " Level: " + Convert.ToString(currentLevel + 1), new Vector2(15+offset.X, 717+offset.Y), Color.White);
+            long totalScore = score + levelScore;
+            sBatch.DrawString(_font, "Score: " + totalScore.ToString() + " Lives: " + lives.ToString() + " Level: " + Convert.ToString(currentLevel + 1), new Vector2(15+offset.X, 717+offset.Y), Color.White);
 
             sBatch.Draw(images["paterns\\maska"], new Vector2(10+offset.X, 715+offset.Y), Color.White);
         }
@@ -1708,7 +1708,7 @@ namespace Arkanoid
                     else
                     {
                         sBatch.Draw(images["Border\\TITLE"], new Vector2(offset.X - 166, 50+offset.Y), Color.White);
-                        sBatch.Draw(images["paterns\\maska_title"], new Vector2(offset.X -166+xxx, 50+offset.Y), Color.White);
+                        sBatch.Draw(images["paterns\\maska_title"], new Vector2(offset.X -166+titleMaskShift, 50+offset.Y), Color.White);
                     }
                     
                     for (int i = 0; i < menu.Length; i++)
@@ -1991,46 +1991,46 @@ namespace Arkanoid
             if (ch > 9200)
             {
                 ch = rand.Next(0, 100);
-                Barel qwerty = new Barel(x - offset.X, y - offset.Y, images["Barels\\glue"], BarelType.Glue, offset, soundBank);
+                Barel barel = new Barel(x - offset.X, y - offset.Y, images["Barels\\glue"], BarelType.Glue, offset, soundBank);
 
                 if (ch >= 0 && ch < 40)
                 {
                     int c = rand.Next(0, 2);
                     if (c == 0)
                     {
-                        qwerty = new Barel(x - offset.X, y - offset.Y, images["Barels\\glue"], BarelType.Glue, offset, soundBank);
+                        barel = new Barel(x - offset.X, y - offset.Y, images["Barels\\glue"], BarelType.Glue, offset, soundBank);
                     }
                     if (c == 1)
                     {
-                        qwerty = new Barel(x - offset.X, y - offset.Y, images["Barels\\slow"], BarelType.Slow, offset, soundBank);
+                        barel = new Barel(x - offset.X, y - offset.Y, images["Barels\\slow"], BarelType.Slow, offset, soundBank);
                     }
                 }
                 if (ch >= 40 && ch < 70)
                 {
-                    qwerty = new Barel(x - offset.X, y - offset.Y, images["Barels\\extendent"], BarelType.Extendent, offset, soundBank);
+                    barel = new Barel(x - offset.X, y - offset.Y, images["Barels\\extendent"], BarelType.Extendent, offset, soundBank);
                 }
                 if (ch >= 70 && ch < 90)
                 {
                     int c = rand.Next(0, 2);
                     if (c == 0)
                     {
-                        qwerty = new Barel(x - offset.X, y - offset.Y, images["Barels\\tripleball"], BarelType.TripleBall, offset, soundBank);
+                        barel = new Barel(x - offset.X, y - offset.Y, images["Barels\\tripleball"], BarelType.TripleBall, offset, soundBank);
                     }
                     else
                     {
-                        qwerty = new Barel(x - offset.X, y - offset.Y, images["Barels\\laser"], BarelType.Laser, offset, soundBank);
+                        barel = new Barel(x - offset.X, y - offset.Y, images["Barels\\laser"], BarelType.Laser, offset, soundBank);
                     }
                 }
                 if (ch >= 90 && ch < 98)
                 {
-                    qwerty = new Barel(x - offset.X, y - offset.Y, images["Barels\\live"], BarelType.Live, offset, soundBank);
+                    barel = new Barel(x - offset.X, y - offset.Y, images["Barels\\live"], BarelType.Live, offset, soundBank);
                 }
                 if (ch >= 98)
                 {
-                    qwerty = new Barel(x - offset.X, y - offset.Y, images["Barels\\bonus-level"], BarelType.BonusLevel, offset, soundBank);
+                    barel = new Barel(x - offset.X, y - offset.Y, images["Barels\\bonus-level"], BarelType.BonusLevel, offset, soundBank);
                 }
 
-                barels.Add(qwerty);
+                barels.Add(barel);
             }
         }
 
@@ -2054,40 +2054,40 @@ namespace Arkanoid
                     }
 
                     ch = rand.Next(0, 4);
-                    Monster qwerty;
+                    Monster monster;
 
                     int x = rand.Next(20+offset.X, 610+offset.X)-offset.X;
 
 
-                    bool fr = true;
+                    bool spawnAreaFree = true;
                     for (int i = 0; i < bricks.Count; i++)
                     {
                         if (bricks[i].Y < 80 + offset.Y)
                         {
-                            fr = false;
+                            spawnAreaFree = false;
                         }
                     }
 
-                    if (fr)
+                    if (spawnAreaFree)
                     {
                         if (ch == 0)
                         {
-                            qwerty = new Monster(x, 10, isRight, images["monster\\monster-01-60px-x20"], images["explosion\\explosion_part1"], images["explosion\\explosion_part2"], offset, soundBank);
+                            monster = new Monster(x, 10, isRight, images["monster\\monster-01-60px-x20"], images["explosion\\explosion_part1"], images["explosion\\explosion_part2"], offset, soundBank);
                         }
                         else if (ch == 1)
                         {
-                            qwerty = new Monster(x, 10, isRight, images["monster\\monster-02-60px-x20"], images["explosion\\explosion_part1"], images["explosion\\explosion_part2"], offset, soundBank);
+                            monster = new Monster(x, 10, isRight, images["monster\\monster-02-60px-x20"], images["explosion\\explosion_part1"], images["explosion\\explosion_part2"], offset, soundBank);
                         }
                         else if (ch == 2)
                         {
-                            qwerty = new Monster(x, 10, isRight, images["monster\\monster-03-60px-x20"], images["explosion\\explosion_part1"], images["explosion\\explosion_part2"], offset, soundBank);
+                            monster = new Monster(x, 10, isRight, images["monster\\monster-03-60px-x20"], images["explosion\\explosion_part1"], images["explosion\\explosion_part2"], offset, soundBank);
                         }
                         else
                         {
-                            qwerty = new Monster(x, 10, isRight, images["monster\\monster-04-60px-x20"], images["explosion\\explosion_part1"], images["explosion\\explosion_part2"], offset, soundBank);
+                            monster = new Monster(x, 10, isRight, images["monster\\monster-04-60px-x20"], images["explosion\\explosion_part1"], images["explosion\\explosion_part2"], offset, soundBank);
                         }
 
-                        monsters.Add(qwerty);
+                        monsters.Add(monster);
                     }
                 }
             }

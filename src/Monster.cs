@@ -226,13 +226,13 @@ namespace Arkanoid
            {
                // Positions are rounded to whole pixels and compared as System.Drawing rectangles;
                // any overlapping brick counts as a collision.
-               System.Drawing.Rectangle recta = new System.Drawing.Rectangle(
+               System.Drawing.Rectangle brickBox = new System.Drawing.Rectangle(
                     Convert.ToInt32(Math.Round(brick.X)), Convert.ToInt32(Math.Round(brick.Y)),
                     brick.Width, brick.Height);
-               System.Drawing.Rectangle _p = new System.Drawing.Rectangle(
+               System.Drawing.Rectangle monsterBox = new System.Drawing.Rectangle(
                    Convert.ToInt32(Math.Round(this.X)),Convert.ToInt32( Math.Round(this.Y)), this.Width,
                    this.Height);
-               if (recta.IntersectsWith(_p))
+               if (brickBox.IntersectsWith(monsterBox))
                    return true;
            }
            return false;

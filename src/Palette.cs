@@ -169,9 +169,9 @@ namespace Arkanoid
             for (int j = 0; j < barels.Count; j++)
             {
                 // Gone capsules are skipped so that each is collected once.
-                Rectangle rectangle = new Rectangle(Convert.ToInt32(barels[j].X), Convert.ToInt32(barels[j].Y), barels[j].Width, barels[j].Height);
-                Rectangle _2 = new Rectangle(Convert.ToInt32(this.X), Convert.ToInt32(this.Y), this.width, this.height);
-                if (rectangle.Intersects(_2) && !barels[j].Gone)
+                Rectangle barelBox = new Rectangle(Convert.ToInt32(barels[j].X), Convert.ToInt32(barels[j].Y), barels[j].Width, barels[j].Height);
+                Rectangle paddleBox = new Rectangle(Convert.ToInt32(this.X), Convert.ToInt32(this.Y), this.width, this.height);
+                if (barelBox.Intersects(paddleBox) && !barels[j].Gone)
                 {
                     this.soundBank.PlayCue("SND17");
                     if (barels[j].barelType == BarelType.Slow)
@@ -278,11 +278,11 @@ namespace Arkanoid
             }
             for (int i = 0; i < monsters.Count; i++)
             {
-                Rectangle recta = new Rectangle(Convert.ToInt32(monsters[i].X), Convert.ToInt32(monsters[i].Y), monsters[i].Width, monsters[i].Height);
-                Rectangle _p = new Rectangle(Convert.ToInt32(this.X), Convert.ToInt32(this.Y), this.width, this.height);
+                Rectangle monsterBox = new Rectangle(Convert.ToInt32(monsters[i].X), Convert.ToInt32(monsters[i].Y), monsters[i].Width, monsters[i].Height);
+                Rectangle paddleBox = new Rectangle(Convert.ToInt32(this.X), Convert.ToInt32(this.Y), this.width, this.height);
                 // hit is set once, so a monster scores only on its first contact; Monster.Upadate
                 // then plays its explosion.
-                if (!monsters[i].hit && recta.Intersects(_p))
+                if (!monsters[i].hit && monsterBox.Intersects(paddleBox))
                 {
                     monsters[i].hit = true;
                     score += 200;
