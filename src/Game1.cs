@@ -1320,8 +1320,6 @@ namespace Arkanoid
                     break;
                 }
             }
-            string[] texts = new string[10];
-
             FileStream fs = System.IO.File.Open(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Torredor/Bricker/highscores.dat", FileMode.Open);
             BinaryReader br = new BinaryReader(fs);
 
@@ -1335,7 +1333,7 @@ namespace Arkanoid
 
             for (int i = 0; i < 10; i++)
             {
-                string pom = br.ReadString();
+                br.ReadString();
                 if (i == position)
                 {
                     for (int j = 9; j > i; j--)
@@ -1345,8 +1343,6 @@ namespace Arkanoid
                     highScores[i] = score + " " + name;
                 }
             }
-            texts = highScores;
-
             br.Close();
             fs.Close();
 
@@ -1355,7 +1351,7 @@ namespace Arkanoid
 
             for (int i = 0; i < 10; i++)
             {
-                bw.Write(texts[i]);
+                bw.Write(highScores[i]);
             }
             bw.Close();
             fs.Close();
