@@ -165,49 +165,40 @@ namespace Arkanoid
             lastx = x;
             lasty = y;
 
-            float cx, cy, dx, dy;
-            bool scx, scy;
-
-            float sx, sx2, sx3, sx4;
-            bool csx, csy;
-
-            float dx2, dy2;
-            bool scx2, scy2;
-
-            float ix, iy, ix2, iy2, ix3, iy3;
-            bool i1, i2;
+            float stepX, stepY, pathX, pathY;
+            bool collidedAtStart, collidedOnPath;
 
             if (left && up)
             {
-                float x3 = 0, y3 = 0;
-                cx = newx / 5;
-                cy = newy / 5;
-                scx = false;
-                scy = false;
+                float freeX = 0, freeY = 0;
+                stepX = newx / 5;
+                stepY = newy / 5;
+                collidedAtStart = false;
+                collidedOnPath = false;
 
-                iy = cy;
-                ix = cx;
+                pathY = stepY;
+                pathX = stepX;
 
-                while (ix < newx)
+                while (pathX < newx)
                 {
                     if (DoThisCollide(lastx, lasty, bricks))
                     {
-                        scx = true;
+                        collidedAtStart = true;
                         break;
                     }
-                    if (DoThisCollide(lastx - ix, lasty - iy, bricks))
+                    if (DoThisCollide(lastx - pathX, lasty - pathY, bricks))
                     {
-                        x -= ix;
-                        y -= iy;
-                        scy = true;
+                        x -= pathX;
+                        y -= pathY;
+                        collidedOnPath = true;
                         break;
                     }
-                    x3 = ix - cx;
-                    y3 = iy - cy;
-                    iy += cy;
-                    ix += cx;
+                    freeX = pathX - stepX;
+                    freeY = pathY - stepY;
+                    pathY += stepY;
+                    pathX += stepX;
                 }
-                if (!scy)
+                if (!collidedOnPath)
                 {
                     x -= newx; 
                     y -= newy;
@@ -215,48 +206,48 @@ namespace Arkanoid
 
                 CheckCollisionWithBricks(bricks, p);
 
-                if (scx)
+                if (collidedAtStart)
                 {
-                    x = lastx - cx;
-                    y = lasty - cy;
+                    x = lastx - stepX;
+                    y = lasty - stepY;
                 }
-                if (scy)
+                if (collidedOnPath)
                 {
-                    x = lastx - x3;
-                    y = lasty - y3;
+                    x = lastx - freeX;
+                    y = lasty - freeY;
                 }
             }
             else if (left && down)
             {
-                float x2 = 0, y2 = 0;
-                sx = newx / 5;
-                sx2 = newy / 5;
-                csx = false;
-                csy = false;
+                float freeX = 0, freeY = 0;
+                stepX = newx / 5;
+                stepY = newy / 5;
+                collidedOnPath = false;
+                collidedAtStart = false;
 
-                iy2 = sx2;
-                ix2 = sx;
+                pathY = stepY;
+                pathX = stepX;
 
-                while (ix2 < newx)
+                while (pathX < newx)
                 {
                     if (DoThisCollide(lastx, lasty, bricks))
                     {
-                        csy = true;
+                        collidedAtStart = true;
                         break;
                     }
-                    if (DoThisCollide(lastx - ix2, lasty + iy2, bricks))
+                    if (DoThisCollide(lastx - pathX, lasty + pathY, bricks))
                     {
-                        x -= ix2;
-                        y += iy2;
-                        csx = true;
+                        x -= pathX;
+                        y += pathY;
+                        collidedOnPath = true;
                         break;
                     }
-                    x2 = ix2 - sx;
-                    y2 = iy2 - sx2;
-                    iy2 += sx2;
-                    ix2 += sx;
+                    freeX = pathX - stepX;
+                    freeY = pathY - stepY;
+                    pathY += stepY;
+                    pathX += stepX;
                 }
-                if (!csx)
+                if (!collidedOnPath)
                 {
                     x -= newx;
                     y += newy;
@@ -264,48 +255,48 @@ namespace Arkanoid
 
                 CheckCollisionWithBricks(bricks, p);
 
-                if (csy)
+                if (collidedAtStart)
                 {
-                    x = lastx - sx;
-                    y = lasty + sx2;
+                    x = lastx - stepX;
+                    y = lasty + stepY;
                 }
-                if (csx)
+                if (collidedOnPath)
                 {
-                    x = lastx - x2;
-                    y = lasty + y2;
+                    x = lastx - freeX;
+                    y = lasty + freeY;
                 }
             }
             else if (right && up)
             {
-                float x4 = 0, y4 = 0;
-                sx3 = newx / 5;
-                sx4 = newy / 5;
-                i1 = false;
-                i2 = false;
+                float freeX = 0, freeY = 0;
+                stepX = newx / 5;
+                stepY = newy / 5;
+                collidedOnPath = false;
+                collidedAtStart = false;
 
-                iy3 = sx4;
-                ix3 = sx3;
+                pathY = stepY;
+                pathX = stepX;
 
-                while (ix3 < newx)
+                while (pathX < newx)
                 {
                     if (DoThisCollide(lastx, lasty, bricks))
                     {
-                        i2 = true;
+                        collidedAtStart = true;
                         break;
                     }
-                    if (DoThisCollide(lastx + ix3, lasty - iy3, bricks))
+                    if (DoThisCollide(lastx + pathX, lasty - pathY, bricks))
                     {
-                        x += ix3;
-                        y -= iy3;
-                        i1 = true;
+                        x += pathX;
+                        y -= pathY;
+                        collidedOnPath = true;
                         break;
                     }
-                    x4 = ix3 - sx3;
-                    y4 = iy3 - sx4;
-                    iy3 += sx4;
-                    ix3 += sx3;
+                    freeX = pathX - stepX;
+                    freeY = pathY - stepY;
+                    pathY += stepY;
+                    pathX += stepX;
                 }
-                if (!i1)
+                if (!collidedOnPath)
                 {
                     x += newx;
                     y -= newy;
@@ -313,47 +304,47 @@ namespace Arkanoid
 
                 CheckCollisionWithBricks(bricks, p);
 
-                if (i2)
+                if (collidedAtStart)
                 {
-                    x = lastx + sx3;
-                    y = lasty - sx4;
+                    x = lastx + stepX;
+                    y = lasty - stepY;
                 }
-                if (i1)
+                if (collidedOnPath)
                 {
-                    x = lastx + x4;
-                    y = lasty - y4;
+                    x = lastx + freeX;
+                    y = lasty - freeY;
                 }
             }
             else if (right && down)
             {
-                float x5 = 0, y5 = 0;
-                dx = newx / 5;
-                dy = newy / 5;
-                scx2 = false;
-                scy2 = false;
-                dy2 = dy;
-                dx2 = dx;
+                float freeX = 0, freeY = 0;
+                stepX = newx / 5;
+                stepY = newy / 5;
+                collidedOnPath = false;
+                collidedAtStart = false;
+                pathY = stepY;
+                pathX = stepX;
 
-                while (dx2 < newx)
+                while (pathX < newx)
                 {
                     if (DoThisCollide(lastx, lasty, bricks))
                     {
-                        scy2 = true;
+                        collidedAtStart = true;
                         break;
                     }
-                    if (DoThisCollide(lastx + dx2, lasty + dy2, bricks))
+                    if (DoThisCollide(lastx + pathX, lasty + pathY, bricks))
                     {
-                        x += dx2;
-                        y += dy2;
-                        scx2 = true;
+                        x += pathX;
+                        y += pathY;
+                        collidedOnPath = true;
                         break;
                     }
-                    x5 = dx2 - dx;
-                    y5 = dy2 - dy;
-                    dy2 += dy;
-                    dx2 += dx;
+                    freeX = pathX - stepX;
+                    freeY = pathY - stepY;
+                    pathY += stepY;
+                    pathX += stepX;
                 }
-                if (!scx2)
+                if (!collidedOnPath)
                 {
                     x += newx;
                     y += newy;
@@ -361,15 +352,15 @@ namespace Arkanoid
 
                 CheckCollisionWithBricks(bricks, p);
 
-                if (scy2)
+                if (collidedAtStart)
                 {
-                    x = lastx + dx;
-                    y = lasty + dy;
+                    x = lastx + stepX;
+                    y = lasty + stepY;
                 }
-                if (scx2)
+                if (collidedOnPath)
                 {
-                    x = lastx + x5;
-                    y = lasty + y5;
+                    x = lastx + freeX;
+                    y = lasty + freeY;
                 }
             }
 
