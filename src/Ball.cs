@@ -98,7 +98,7 @@ namespace Arkanoid
             return false;
         }
 
-        public void Update(double p, ref List<Brick> bricks)
+        public void Update(double elapsedTime, ref List<Brick> bricks)
         {
             if (slow)
             {
@@ -118,7 +118,7 @@ namespace Arkanoid
                 }
                 else
                 {
-                    LastSlowTime += p;
+                    LastSlowTime += elapsedTime;
                 }
             }
 
@@ -160,8 +160,8 @@ namespace Arkanoid
                 Gone = true;
             }
 
-            float newx = (velocity.X * (float)p);
-            float newy = (velocity.Y * (float)p);
+            float newx = (velocity.X * (float)elapsedTime);
+            float newy = (velocity.Y * (float)elapsedTime);
             lastx = x;
             lasty = y;
 
@@ -204,7 +204,7 @@ namespace Arkanoid
                     y -= newy;
                 }
 
-                CheckCollisionWithBricks(bricks, p);
+                CheckCollisionWithBricks(bricks, elapsedTime);
 
                 if (collidedAtStart)
                 {
@@ -253,7 +253,7 @@ namespace Arkanoid
                     y += newy;
                 }
 
-                CheckCollisionWithBricks(bricks, p);
+                CheckCollisionWithBricks(bricks, elapsedTime);
 
                 if (collidedAtStart)
                 {
@@ -302,7 +302,7 @@ namespace Arkanoid
                     y -= newy;
                 }
 
-                CheckCollisionWithBricks(bricks, p);
+                CheckCollisionWithBricks(bricks, elapsedTime);
 
                 if (collidedAtStart)
                 {
@@ -350,7 +350,7 @@ namespace Arkanoid
                     y += newy;
                 }
 
-                CheckCollisionWithBricks(bricks, p);
+                CheckCollisionWithBricks(bricks, elapsedTime);
 
                 if (collidedAtStart)
                 {
@@ -373,7 +373,7 @@ namespace Arkanoid
 
             if (hit)
             {
-                LastTime += p;
+                LastTime += elapsedTime;
                 if (LastTime > 0.0025)
                 {
                     if (ActualFrame < 5 && animateUp == true)

@@ -1421,10 +1421,10 @@ namespace Arkanoid
 
             paletka.Reset();
 
-            Ball n = new Ball(300f, 600f, images["Ball\\ball-shadow"], paletka, false, images["Ball\\ball"], offset,null);
-            n.Prepare();
+            Ball ball = new Ball(300f, 600f, images["Ball\\ball-shadow"], paletka, false, images["Ball\\ball"], offset,null);
+            ball.Prepare();
             balls.Clear();
-            balls.Add(n);
+            balls.Add(ball);
         }
 
         public static float RandomBetween(float min, float max)
@@ -2117,9 +2117,9 @@ namespace Arkanoid
                     long scor = br.ReadInt64();
                     int liv = br.ReadInt32();
 
-                    string n = f.Name.Remove(f.Name.Length - 4);
+                    string slot = f.Name.Remove(f.Name.Length - 4);
 
-                    gameSlots[Convert.ToInt32(n)] = Convert.ToInt32(n) + 1 + " " + br.ReadString();
+                    gameSlots[Convert.ToInt32(slot)] = Convert.ToInt32(slot) + 1 + " " + br.ReadString();
 
                     br.Close();
                     fs.Close();
@@ -2148,17 +2148,17 @@ namespace Arkanoid
 
                 foreach (Item it in this.map.bricks)
                 {
-                    Brick temp = new Brick(it.x, it.y - 10, this.images[it.path.Remove(it.path.Length - 4)], images["brix\\brix-shadow"], it.hardOne, it.hits, offset);
-                    this.bricks.Add(temp);
-                    if (!temp.hardOne)
+                    Brick brick = new Brick(it.x, it.y - 10, this.images[it.path.Remove(it.path.Length - 4)], images["brix\\brix-shadow"], it.hardOne, it.hits, offset);
+                    this.bricks.Add(brick);
+                    if (!brick.hardOne)
                         this.levelEnd++;
                 }
 
                 this.paletka = new Palette(300, 650, this.images["palette\\normal"], this.images["palette\\laser"], new Texture2D[] { this.images["palette\\extendent-left"], this.images["palette\\extendent-middle"], this.images["palette\\extendent-right"], this.images["palette\\long"] }, offset,soundBank);
-                Ball n = new Ball(300f, 635f, images["Ball\\ball-shadow"], paletka, false, images["Ball\\ball"], offset,soundBank);
-                n.Prepare();
+                Ball ball = new Ball(300f, 635f, images["Ball\\ball-shadow"], paletka, false, images["Ball\\ball"], offset,soundBank);
+                ball.Prepare();
                 balls.Clear();
-                balls.Add(n);
+                balls.Add(ball);
 
                 switch (currentLevel % 5)
                 {

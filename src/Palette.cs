@@ -61,7 +61,7 @@ namespace Arkanoid
             this.soundBank = _sb;
         }
 
-        public override void Update(double p)
+        public override void Update(double elapsedTime)
         {
             // Animation steps happen only after more than 0.04 s has accumulated in LastTime, so
             // the growth rate does not depend on frame rate.
@@ -85,7 +85,7 @@ namespace Arkanoid
                 this.LastTime = 0d;
             }
             else
-                this.LastTime += p;
+                this.LastTime += elapsedTime;
         }
 
         public override void Draw(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch)
