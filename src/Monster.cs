@@ -67,9 +67,9 @@ namespace Arkanoid
                 // While not climbing, the monster falls at 80 px/s until it overlaps a brick. On
                 // landing it picks a side if it has none: left when Next returns 6 to 9, about 40
                 // percent of the time, otherwise right.
-                if (!CheckForCollision2(bricks) && !up)
+                if (!CheckForCollision(bricks) && !up)
                     y += velocity.Y * (float)elapsedTime;
-                else if (CheckForCollision2(bricks) && !up)
+                else if (CheckForCollision(bricks) && !up)
                 {
                     down = false;
                     if (right == left)
@@ -84,7 +84,7 @@ namespace Arkanoid
                 if (up && !hit)
                 {
                     // Climbing stops at the top of the playfield or when a brick is touched.
-                    if (y < (10 + offset.Y) || CheckForCollision2(bricks))
+                    if (y < (10 + offset.Y) || CheckForCollision(bricks))
                     {
                         up = false;
                         if (right == left)
@@ -220,7 +220,7 @@ namespace Arkanoid
             return true;
        }
 
-       private bool CheckForCollision2(List<Brick> bricks)
+       private bool CheckForCollision(List<Brick> bricks)
        {
            foreach (Brick brick in bricks)
            {
